@@ -8,6 +8,7 @@ using Canis.json;
 using Canis.utils.ids;
 using solnerex.core.archetypes;
 using solnerex.core.commands;
+using solnerex.core.config;
 using solnerex.core.networking.commands;
 using solnerex.core.networking.downloadHandlers;
 using solnerex.iap.store;
@@ -33,7 +34,7 @@ namespace solnerex.iap.gog
             Debug.Log("[GetGoGIAPStoreCatalogDetailsCommand] " + StringUtil.JoinString(this.model.Catalog.Values, ", "));
             foreach (var product in this.model.Catalog.Values)
             {
-                string url = string.Format("https://api.gog.com/widget/{0}/{1}/prices", Galaxy.Api.GalaxyInstance.User().GetGalaxyID(), product.ProductID);
+                string url = string.Format("{0}/widget/{1}/{2}/prices", ServerConfig.GoGApiURL, Galaxy.Api.GalaxyInstance.User().GetGalaxyID(), product.ProductID);
 
                 Debug.Log("Get GogProduct Details: " + url);
                 SolnerexWebRequestCommand productDetails = new SolnerexWebRequestCommand(url, UnityWebRequest.kHttpVerbGET,null,new SolnerexDownloadHandlerMemory(),null,30,null);
@@ -75,7 +76,7 @@ namespace solnerex.iap.gog
                         string currencySymbol = (currencyCode == "USD" ? "$" : currencyCode);
 
                         product.Price =  float.Parse(fixedPrice, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture) / 100f;
-                        product.FormattedPrice = fixedPrice;
+                        product.FormattedPrice = currencySymbol + product.Price;
                         IAPProduct.CountryCode = "US";
                         IAPProduct.CurrencyCode = currencyCode;
                         product.CurrencySymbol = currencySymbol;

@@ -1,0 +1,11 @@
+using System;
+
+namespace Canis.json
+{
+    public class SolnerexJsonMessageAttribute : Attribute
+    {
+        public SolnerexJsonMessageAttribute(bool flag)
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace solnerex.core.data.composition
+{
+    public class AttributeHolder<T>
+    {
+        public T Value;
+    }
+}

@@ -1,0 +1,6 @@
+namespace solnerex.core.data.composition
+{
+    public sealed class AttributeKey<T>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace solnerex.core.data.providers
+{
+    public interface IProductProvider
+    {
+        bool Initialized { get; }
+    }
+}

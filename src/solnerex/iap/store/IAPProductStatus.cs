@@ -1,0 +1,10 @@
+namespace solnerex.iap.store
+{
+    public enum IAPProductStatus
+    {
+        Available,
+        Purchasing,
+        Purchased,
+        Failed
+    }
+}
