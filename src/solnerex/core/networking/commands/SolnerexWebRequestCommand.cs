@@ -64,7 +64,7 @@ namespace solnerex.core.networking.commands
             if (task.IsCompletedSuccessfully)
                 downloadHandler.data = task.Result;
             else
-                error = task.Exception.GetBaseException().Message;
+                error = task.IsCanceled ? "Request timed out" : task.Exception.GetBaseException().Message;
             Response = new WebResponseData { HasHttpError = statusCode >= 400, HasNetworkError = error != null, Text = downloadHandler.text };
         }
 
