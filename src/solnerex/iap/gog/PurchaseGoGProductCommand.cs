@@ -29,7 +29,7 @@ namespace solnerex.iap.gog
 
         bool waitingForEncryptedAppTicket = true;
 
-        public PurchaseGoGProductCommand(GoGIAPStoreModel model, solnerex.iap.store.IAPProduct product, string language)
+        public PurchaseGoGProductCommand(GoGIAPStoreModel model, IAPProduct product, string language)
         {
             this.model = model;
             this.product = product;
@@ -49,8 +49,8 @@ namespace solnerex.iap.gog
             if (this.model.DebugLogging)
             {
                 string msg = "About to purchase from GoG: ProductID = " + product.ProductID + Environment.NewLine;
-                msg += "\tCountryCode = " + solnerex.iap.store.IAPProduct.CountryCode + Environment.NewLine;
-                msg += "\tCurrencyCode = " + solnerex.iap.store.IAPProduct.CurrencyCode + Environment.NewLine;
+                msg += "\tCountryCode = " + IAPProduct.CountryCode + Environment.NewLine;
+                msg += "\tCurrencyCode = " + IAPProduct.CurrencyCode + Environment.NewLine;
                 msg += "\tLanguage = " + language + Environment.NewLine;
                 model.Log(msg);
             }
