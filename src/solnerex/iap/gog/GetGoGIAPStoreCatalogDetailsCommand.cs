@@ -24,9 +24,9 @@ namespace solnerex.iap.gog
     public class GetGoGIAPStoreCatalogDetailsCommand : Command
     {
         private GoGIAPStoreModel model;
-        public GetGoGIAPStoreCatalogDetailsCommand(GoGIAPStoreModel m)
+        public GetGoGIAPStoreCatalogDetailsCommand(GoGIAPStoreModel model)
         {
-            this.model = m;
+            this.model = model;
         }
 
         protected override IEnumerator execute()
